@@ -81,9 +81,10 @@ public sealed class DoorPortal : MonoBehaviour
         }
 
         manager.IgnoreCurrentPhoneIfNeeded();
-        Destination = manager.EnsureDestination(owner, this);
-        manager.EnterRoom(Destination, this);
-        return Destination != null;
+        // Kept in a local: entering a room configures the doors again, which clears Destination.
+        RoomInstance destination = Destination = manager.EnsureDestination(owner, this);
+        manager.EnterRoom(destination, this);
+        return destination != null;
     }
 
     private void OnInteract()
