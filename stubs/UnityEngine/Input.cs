@@ -71,11 +71,8 @@ namespace UnityEngine.InputSystem
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
         {
-            this.name = name;
             this.binding = binding;
         }
-
-        public string name { get; }
 
         public event Action<CallbackContext> performed;
 

@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public static Vector2 zero => new Vector2(0f, 0f);
         public static Vector2 one => new Vector2(1f, 1f);
-
-        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
     public struct Vector3
@@ -57,9 +55,7 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 
         // Equal within 1e-5, as in Unity.
@@ -97,7 +93,7 @@ namespace UnityEngine
 
         private static Quaternion Axis(float degrees, Vector3 axis)
         {
-            float half = degrees * Mathf.Deg2Rad * 0.5f;
+            float half = degrees * MathF.PI / 360f;
             Vector3 v = axis * MathF.Sin(half);
             return new Quaternion(v.x, v.y, v.z, MathF.Cos(half));
         }
@@ -145,7 +141,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float PI = MathF.PI;
-        public const float Deg2Rad = PI / 180f;
 
         public static float Sin(float f) => MathF.Sin(f);
         public static int CeilToInt(float f) => (int)MathF.Ceiling(f);

@@ -15,14 +15,9 @@ namespace UnityEngine
 
     public class Object
     {
-        private string objectName;
         internal bool destroyed;
 
-        public virtual string name
-        {
-            get => objectName;
-            set => objectName = value;
-        }
+        public virtual string name { get; set; }
 
         // As in Unity, a destroyed object compares equal to null.
         public static bool operator ==(Object a, Object b)
@@ -139,11 +134,7 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
 
-        public override string name
-        {
-            get => gameObject.name;
-            set => gameObject.name = value;
-        }
+        public override string name => gameObject.name;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
@@ -218,11 +209,7 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent
-        {
-            get => parentTransform;
-            set => SetParent(value);
-        }
+        public Transform parent => parentTransform;
 
         public Transform root => parent == null ? this : parent.root;
 

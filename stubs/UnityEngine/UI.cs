@@ -16,10 +16,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public RectTransform()
-        {
-        }
-
         internal RectTransform(Transform plain)
         {
             Replace(plain);
