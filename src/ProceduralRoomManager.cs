@@ -66,9 +66,14 @@ public sealed class ProceduralRoomManager : MonoBehaviour
     /// </summary>
     public RoomInstance EnsureDestination(RoomInstance owner, DoorPortal door)
     {
-        if (door.Destination != null || door.Direction != owner.RealDoor)
+        if (door.Destination != null)
         {
             return door.Destination;
+        }
+
+        if (door.Direction != owner.RealDoor)
+        {
+            return null;
         }
 
         RoomInstance next = new RoomInstance();
