@@ -140,7 +140,8 @@ public sealed class RoomScene
         return text;
     }
 
-    private static GameObject Create(string name, Transform parent, Vector3 localPosition)
+    /// <summary>A scene object under parent (a root when null), at localPosition.</summary>
+    public static GameObject Create(string name, Transform parent = null, Vector3 localPosition = default)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent, false);

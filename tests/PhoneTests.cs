@@ -16,11 +16,11 @@ public class PhoneTests
     {
         Engine.Start("Test", () =>
         {
-            subtitle = Scenes.Create("Subtitle").AddComponent<TextMeshProUGUI>();
-            var subtitles = Scenes.Create("Canvas").AddComponent<SubtitleUI>();
+            subtitle = RoomScene.Create("Subtitle").AddComponent<TextMeshProUGUI>();
+            var subtitles = RoomScene.Create("Canvas").AddComponent<SubtitleUI>();
             Engine.Serialize(subtitles, "subtitleText", subtitle);
-            phone = Scenes.Create("Phone").AddComponent<PhoneController>();
-            Scenes.Create("Cord", phone.transform);
+            phone = RoomScene.Create("Phone").AddComponent<PhoneController>();
+            RoomScene.Create("Cord", phone.transform);
             Engine.Serialize(phone, "subtitleUI", subtitles);
             Engine.Serialize(phone, "childObjectsToHide", new List<string> { "Cord" });
         });

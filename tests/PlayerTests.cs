@@ -43,8 +43,8 @@ public class PlayerTests
         Interactable near = null, far = null;
         Engine.Start("Test", () =>
         {
-            var player = Scenes.Create("Player");
-            Scenes.Create("Camera", player.transform, new Vector3(0f, 1.6f, 0f)).AddComponent<Camera>();
+            var player = RoomScene.Create("Player");
+            RoomScene.Create("Camera", player.transform, new Vector3(0f, 1.6f, 0f)).AddComponent<Camera>();
             player.AddComponent<InteractionSystem>();
             near = Target("Near", 0f, 1.2f, 0);
             far = Target("Far", 0.25f, 1.5f, 5);
@@ -62,14 +62,14 @@ public class PlayerTests
         Engine.Frame();
         Assert.Equal("[E] Near", label.text);
 
-        Scenes.Create("Wall", null, new Vector3(0f, 1.6f, 0.8f)).AddComponent<BoxCollider>();
+        RoomScene.Create("Wall", null, new Vector3(0f, 1.6f, 0.8f)).AddComponent<BoxCollider>();
         Engine.Frame();
         Assert.False(label.gameObject.activeInHierarchy);
     }
 
     private static Interactable Target(string name, float x, float z, int priority)
     {
-        var go = Scenes.Create(name, null, new Vector3(x, 1.6f, z));
+        var go = RoomScene.Create(name, null, new Vector3(x, 1.6f, z));
         go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
         var interactable = go.AddComponent<Interactable>();
         interactable.promptText = name;

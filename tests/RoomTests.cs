@@ -53,11 +53,11 @@ public class RoomTests
         {
             foreach (var door in new[] { "Center", "Right", "Left" })
             {
-                Scenes.Create(door);
+                RoomScene.Create(door);
             }
-            Scenes.Create("Room Manager").AddComponent<ProceduralRoomManager>();
-            var player = Scenes.Create("Player");
-            Scenes.Create("Camera", player.transform, new Vector3(0f, 1.6f, 2f)).AddComponent<Camera>();
+            RoomScene.Create("Room Manager").AddComponent<ProceduralRoomManager>();
+            var player = RoomScene.Create("Player");
+            RoomScene.Create("Camera", player.transform, new Vector3(0f, 1.6f, 2f)).AddComponent<Camera>();
             player.AddComponent<PlayerDoorInteractor>();
         });
         Engine.Frame();

@@ -10,14 +10,6 @@ using Xunit;
 /// <summary>Scene pieces and player input for the tests, driven through the stand-in's frames.</summary>
 internal static class Scenes
 {
-    public static GameObject Create(string name, Transform parent = null, Vector3 position = default)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.transform.localPosition = position;
-        return go;
-    }
-
     /// <summary>The example's room scene, faded in, with its first call ringing.</summary>
     public static RoomScene Started()
     {

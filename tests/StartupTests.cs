@@ -36,10 +36,10 @@ public class StartupTests
         {
             foreach (var door in new[] { "Left", "Center", "Right" })
             {
-                Scenes.Create(door);
+                RoomScene.Create(door);
             }
-            Scenes.Create("Player");
-            Scenes.Create("Recover", Scenes.Create("Phone").transform).transform.parent.gameObject.AddComponent<PhoneController>();
+            RoomScene.Create("Player");
+            RoomScene.Create("Recover", RoomScene.Create("Phone").transform).transform.parent.gameObject.AddComponent<PhoneController>();
         });
         Engine.Frame();
 
@@ -48,7 +48,7 @@ public class StartupTests
         Assert.NotNull(GameObject.Find("Player").GetComponent<InteractionSystem>());
         Assert.NotNull(GameObject.Find("Recover").GetComponent<BoxCollider>());
 
-        Engine.Start("Other", () => Scenes.Create("Left"));
+        Engine.Start("Other", () => RoomScene.Create("Left"));
         Assert.Null(GameObject.Find("GameManager"));
 
         RoomScene.Load();

@@ -20,12 +20,12 @@ public class StoryTests
         {
             foreach (var door in new[] { "Left", "Center", "Right" })
             {
-                Scenes.Create(door);
+                RoomScene.Create(door);
             }
-            phone = Scenes.Create("Phone").AddComponent<PhoneController>();
+            phone = RoomScene.Create("Phone").AddComponent<PhoneController>();
             if (sequence != null)
             {
-                Engine.Serialize(Scenes.Create("GameManager").AddComponent<GameProgressionController>(), "gameSequence", sequence);
+                Engine.Serialize(RoomScene.Create("GameManager").AddComponent<GameProgressionController>(), "gameSequence", sequence);
             }
         });
         story = Object.FindAnyObjectByType<GameProgressionController>();
