@@ -152,8 +152,8 @@ namespace PickUpThePhone.Interaction
 
             if (best != null)
             {
-                // The prompt is only rewritten when the target changes, not every frame.
-                if (_currentTarget != best)
+                // The prompt is only rewritten when the target or its text changes, not every frame.
+                if (_currentTarget != best || (promptLabel != null && promptLabel.text != FormatPrompt(best.promptText)))
                 {
                     _currentTarget = best;
                     ShowPrompt(_currentTarget.promptText);
