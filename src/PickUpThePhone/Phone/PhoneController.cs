@@ -37,6 +37,7 @@ namespace PickUpThePhone.Phone
         private PhoneState _state;
         private Coroutine _ringCoroutine;
         private Coroutine _playCoroutine;
+        private AudioClip _generatedClip;
 
         /// <summary>Current phone state.</summary>
         public PhoneState State => _state;
@@ -187,6 +188,7 @@ namespace PickUpThePhone.Phone
                 Debug.LogWarning("[PhoneController] No ring sound assigned. Generating programmatic beep sound.");
                 ring = CreateDummyBeep();
                 isDummyRing = true;
+                _generatedClip = ring;
             }
 
             int ringCount = 0;
@@ -246,6 +248,7 @@ namespace PickUpThePhone.Phone
                 int sampleCount = Mathf.CeilToInt(sampleRate * duration);
                 clip = AudioClip.Create("DummySilentVoice", sampleCount, 1, sampleRate, false);
                 isDummy = true;
+                _generatedClip = clip;
             }
 
             _audioSource.clip = clip;
@@ -312,6 +315,12 @@ namespace PickUpThePhone.Phone
             {
                 StopCoroutine(_playCoroutine);
                 _playCoroutine = null;
+            }
+            // A stopped coroutine never reaches its own cleanup, so its generated clip goes here.
+            if (_generatedClip != null)
+            {
+                Destroy(_generatedClip);
+                _generatedClip = null;
             }
         }
 
