@@ -1,5 +1,6 @@
 using PickUpThePhone.Furniture;
 using PickUpThePhone.Interaction;
+using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
@@ -20,7 +21,7 @@ public class FurnitureTests
         Scenes.Press(Keyboard.current.eKey);
         Assert.Equal("Закрыть ящик [E]", interactable.promptText);
         Engine.Run(0.03f);
-        Assert.Equal("Закрыть ящик [E]", GameObject.Find("Prompt Label").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Equal("Закрыть ящик [E]", GameObject.Find("Prompt Label").GetComponent<TextMeshProUGUI>().text);
         Assert.InRange(drawer.transform.localPosition.z, 0.1f, 0.2f);
         Engine.Run(0.1f);
         Assert.Equal(closed + new Vector3(0f, 0f, 0.35f), drawer.transform.localPosition);
