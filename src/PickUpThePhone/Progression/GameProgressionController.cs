@@ -463,11 +463,11 @@ namespace PickUpThePhone.Progression
             }
 
             // 3. Ensure an InteractiveDrawer component is present
-            var invDrawer = go.GetComponent<PickUpThePhone.Furniture.InteractiveDrawer>();
-            if (invDrawer == null)
+            var drawer = go.GetComponent<PickUpThePhone.Furniture.InteractiveDrawer>();
+            if (drawer == null)
             {
-                invDrawer = go.AddComponent<PickUpThePhone.Furniture.InteractiveDrawer>();
-                invDrawer.openOffset = openOffset;
+                drawer = go.AddComponent<PickUpThePhone.Furniture.InteractiveDrawer>();
+                drawer.openOffset = openOffset;
                 Debug.Log($"[GameProgression] Added InteractiveDrawer to {go.name}");
             }
         }
@@ -529,9 +529,9 @@ namespace PickUpThePhone.Progression
 
             // The correct door index per call: center, left, right, center, given the
             // left-to-right slot order.
-            var asnwerDoors = new int[] { 1, 0, 2, 1 };
+            var answerDoors = new int[] { 1, 0, 2, 1 };
 
-            foreach (int realDoorIdx in asnwerDoors)
+            foreach (int realDoorIdx in answerDoors)
             {
                 var call = ScriptableObject.CreateInstance<PhoneCallData>();
                 call.doors = new DoorConfig[3];
