@@ -120,8 +120,7 @@ namespace PickUpThePhone.Interaction
                         bool hittingSelf = false;
                         for (int i = 0; i < hits.Length; i++)
                         {
-                            var h = hits[i];
-                            var intr = h.collider.GetComponentInParent<Interactable>();
+                            var intr = hits[i].collider.GetComponentInParent<Interactable>();
                             if (intr != null && intr.isActive)
                             {
                                 // A solid collider that is part of an active interactable, a
